@@ -400,6 +400,9 @@ public class AdsManager
                     switch (network)
                     {
                         case "IAds":
+                            AdBinding.bannerLoadedEvent += OnIAdBannerAdLoaded;
+                            AdBinding.interstitialLoadedEvent += OnIAdInterstitialAdLoaded;
+                            AdBinding.adClickedEvent += OnIAdClicked;
                             break;
                         case "AddOneMore":
                             break;

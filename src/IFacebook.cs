@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Maths;
 using Prime31;
 
 public class IFacebook : MonoBehaviour {

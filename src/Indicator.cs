@@ -1,5 +1,4 @@
 using UnityEngine;
-using Maths;
 
 public class Indicator : MonoBehaviour {
 	private Transform t;

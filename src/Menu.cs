@@ -47,6 +47,7 @@ public class Menu : SceneBase {
 			played=true;
 			if (sounds==1) menuMusic.Play();
 		}
+		if (loadPage!="") LoadNewLevel(loadPage, 0f);
 		if (Input.GetMouseButtonUp(0) || Input.GetKeyDown(KeyCode.Escape)) {
 			string mouseColName=GetMouseCollider();
 			switch (mouseColName) {
@@ -80,6 +81,9 @@ public class Menu : SceneBase {
 				break;
 			case "Pro":
 				LoadNewLevel("Purchase",0f);
+				break;
+			case "Multiplayer":
+				RequestMultiplay();
 				break;
 			case "Exit":
 				Application.OpenURL("market://search?q=pub:Mivalix");

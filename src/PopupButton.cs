@@ -1,5 +1,4 @@
 using UnityEngine;
-using Maths;
 
 public class PopupButton : MonoBehaviour {
 	public Texture2D texture;
