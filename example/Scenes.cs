@@ -252,8 +252,8 @@ public static class Scenes {
 		a.SetStates("rungo", "run", "idle", "wait", "tactic");
 		a.SetLead("runcont", "run");
 		Transform chest=Make("Chest", Make("Spine", rig.transform.GetChild(0), 0, 0, 0).transform, 0, 0, 0).transform;
-		Box(Make("Tackle", chest, 0, -0.1f, 0), 0.6f, 1.8f, 0.6f, true, "Comp");
-		Box(Make("CompBody", rig.transform, 0, 0.9f, 0), 0.5f, 1.6f, 0.5f, true, "CompBody");
+		Box(Make("Tackle", chest, 0, -0.1f, 0), 0.5f, 1.8f, 0.5f, true, "Comp");
+		Box(Make("CompBody", rig.transform, 0, 0.9f, 0), 0.7f, 1.6f, 0.7f, true, "CompBody");
 		foreach (string part in new string[] { "polySurface9", "polySurface4", "polySurface8" }) Show(Make(part, rig.transform, 0, 0.9f, 0), 256, 256);
 		Renderer balloon=Show(Make("Balloon", rig.transform, 0, 2.4f, 0), 128, 128);
 		rig.AddComponent<Competitor>().balloon=balloon;

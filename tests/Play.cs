@@ -102,5 +102,6 @@ public abstract class Play {
 	protected static void Mode(string mode) {
 		Example.Tap(mode);
 		Assert.True(WaitFor(() => Logged("level Game loaded")));
+		Example.Frame();
 	}
 }

@@ -52,7 +52,7 @@ namespace UnityEngine {
 
 		// A prefab is a template kept out of the scene: not updated, not found.
 		public static void MakePrefab(GameObject go) { go.prefab=true; }
-		static bool IsPrefab(GameObject go) {
+		internal static bool IsPrefab(GameObject go) {
 			for (Transform t=go.transform; t!=null; t=t.parentT) if (t.gameObject.prefab) return true;
 			return false;
 		}

@@ -124,7 +124,7 @@ namespace UnityEngine {
 		}
 		public bool CompareTag(string tag) { return this.tag==tag; }
 		public static GameObject Find(string name) {
-			foreach (GameObject go in Engine.objects) if (!go.destroyed && go.name==name && go.activeInHierarchy) return go;
+			foreach (GameObject go in Engine.objects) if (!go.destroyed && go.name==name && go.activeInHierarchy && !Engine.IsPrefab(go)) return go;
 			return null;
 		}
 	}
