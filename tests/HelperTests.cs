@@ -25,7 +25,7 @@ public class HelperTests : Play {
 
 	[Fact]
 	public void SplitTextWrapsToTheLineLength() {
-		Assert.Equal("the quick\nbrown fox", SceneBase.SplitText("the quick brown fox", 10));
+		Assert.Equal("aaa bbbb\ncccc\nddddd", SceneBase.SplitText("aaa bbbb cccc ddddd", 9));
 		Assert.Equal("go\nextraordinarily\nfar", SceneBase.SplitText("go extraordinarily far", 8));
 	}
 

@@ -55,6 +55,7 @@ public class MenuTests : Play {
 		Assert.Equal("        Sam Example", NameText);
 		Assert.True(Find("Signout").renderer.enabled);
 		Example.Tap("Signout");
+		Assert.True(Logged("Facebook: signed out"));
 		Assert.Equal("        Sign On Facebook", NameText);
 		Assert.False(Find("Signout").renderer.enabled);
 		Environment.SetEnvironmentVariable("FACEBOOK_USER", null);
