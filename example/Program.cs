@@ -93,7 +93,7 @@ public static class Example {
 			case "key": Key(w[1]); break;
 			case "pause": Engine.Broadcast("OnApplicationPause", true); Frame(); break;
 			case "resume": Engine.Broadcast("OnApplicationPause", false); Frame(); break;
-			case "screen": Screen.width=int.Parse(w[1]); Screen.height=int.Parse(w[2]); Frame(); break;
+			case "screen": Screen.width=int.Parse(w[1]); Screen.height=int.Parse(w[2]); Wait(0.2f); break;
 			case "show": Console.WriteLine(Describe(w[1])); break;
 			case "quit": return false;
 			default: Console.WriteLine("commands: wait SECONDS, tap NAME, swipe up|down|left|right, flick NAME DX DY, key NAME, pause, resume, screen WIDTH HEIGHT, show NAME, quit"); break;

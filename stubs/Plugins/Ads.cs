@@ -25,7 +25,10 @@ public static class AdMob {
 public static class AdBinding {
 	public static event Action<bool> bannerLoadedEvent;
 	public static event Action interstitialLoadedEvent;
+	// Nothing here clicks an ad.
+#pragma warning disable 67
 	public static event Action adClickedEvent;
+#pragma warning restore 67
 	public static void fireHideShowEvents(bool fire) { }
 	public static void createAdBanner(bool bottom) {
 		Engine.Print("iAd: banner asked for at the "+(bottom ? "bottom" : "top"));
@@ -38,5 +41,4 @@ public static class AdBinding {
 		if (interstitialLoadedEvent!=null) interstitialLoadedEvent();
 	}
 	public static void showInterstitial() { Engine.Print("iAd: interstitial displayed"); }
-	internal static void Unused() { if (adClickedEvent!=null) adClickedEvent(); }
 }

@@ -17,11 +17,13 @@ namespace Prime31 {
 		public static event Action sessionOpenedEvent;
 		public static event Action<P31Error> loginFailedEvent;
 		public static event Action<string> dialogCompletedWithUrlEvent;
+		// No dialog fails here.
+#pragma warning disable 67
 		public static event Action<P31Error> dialogFailedEvent;
+#pragma warning restore 67
 		internal static void SessionOpened() { if (sessionOpenedEvent!=null) sessionOpenedEvent(); }
 		internal static void LoginFailed(string message) { if (loginFailedEvent!=null) loginFailedEvent(new P31Error(message)); }
 		internal static void DialogCompleted(string url) { if (dialogCompletedWithUrlEvent!=null) dialogCompletedWithUrlEvent(url); }
-		internal static void Unused() { if (dialogFailedEvent!=null) dialogFailedEvent(null); }
 	}
 
 	public static class FacebookCombo {

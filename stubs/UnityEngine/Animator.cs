@@ -31,7 +31,6 @@ namespace UnityEngine {
 		}
 		// For the example: a parameter that leads to a state of another name, or to none.
 		public void SetLead(string parameter, string state) { leads[parameter]=state; }
-		public string currentState { get { return current; } }
 		internal override void OnCloned() {
 			leads=new Dictionary<string, string>(leads);
 			lasting=new HashSet<string>(lasting);
