@@ -16,7 +16,8 @@ public class GameTests : Play {
 
 	[Fact]
 	public void ArcadeCountsDownRunsScoresMovesAndEndsWithTheLives() {
-		Mode("Arcade");
+		// Offline, no ad asks for a random number: the same run each time.
+		Offline(() => Mode("Arcade"));
 		Assert.True(Find("CountDown").activeSelf);
 		Wait(3.2f);
 		Assert.True(Logged("played Whistle"));

@@ -38,7 +38,7 @@ namespace UnityEngine {
 
 		public static void LoadLevel(string name) {
 			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent==null && !go.keep && !IsPrefab(go)) DestroyNow(go);
+				if (go.transform.parent==null && !go.keep && !Resources.assets.ContainsValue(go)) DestroyNow(go);
 			building=true;
 			levels[name]();
 			building=false;
