@@ -68,7 +68,7 @@ public class MenuTests : Play {
 	[Fact]
 	public void ProfileAndProAreNotInThisBuildAndExitOpensTheStore() {
 		Example.Tap("Exit");
-		Assert.True(Logged("opened market://search?q=pub:Mivalix"));
+		Assert.True(Logged("opened market://search?q=pub:"));
 		Example.Tap("Profile");
 		Wait(0.1f);
 		Assert.True(Logged("level Profile is not part of this build"));

@@ -27,6 +27,8 @@ public abstract class Play {
 		port=((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:"+port);
+		Environment.SetEnvironmentVariable("no_proxy", null);
+		Environment.SetEnvironmentVariable("NO_PROXY", null);
 		server=new Server(AppContext.BaseDirectory);
 		server.Start(port);
 		foreach (Assembly a in new Assembly[] { typeof(Game).Assembly, typeof(AdMob).Assembly })
