@@ -8,6 +8,7 @@ namespace UnityEngine {
 	public class Collider : Component {
 		static int count;
 		internal int id=++count;
+		internal override void OnCloned() { id=++count; }
 		public bool enabled=true, isTrigger;
 		internal virtual Vector3 Center { get { return transform.position; } }
 		internal virtual Vector3 HalfSize { get { return Vector3.zero; } }
