@@ -114,14 +114,12 @@ namespace UnityEngine {
 		public static void SendToObject(GameObject go, string name, params object[] args) {
 			foreach (Component c in go.components.ToArray()) if (!c.destroyed) Send(c, name, args);
 		}
-		static void Each(string name, bool started) {
+		// A message to every enabled, started script of the scene.
+		static void Each(string name) {
 			foreach (GameObject go in objects.ToArray())
 				foreach (Component c in go.components.ToArray()) {
 					MonoBehaviour b=c as MonoBehaviour;
-					if (b!=null && b.enabled && b.awoken && b.started==started && Live(b) && Method(b.GetType(), name)!=null) {
-						if (!started) b.started=true;
-						Send(b, name);
-					}
+					if (b!=null && b.enabled && b.started && Live(b)) Send(b, name);
 				}
 		}
 
@@ -141,17 +139,17 @@ namespace UnityEngine {
 			while (fixedTime>=FixedTime) {
 				fixedTime-=FixedTime;
 				Time.deltaTime=FixedTime;
-				Each("FixedUpdate", true);
+				Each("FixedUpdate");
 				Physics.Step(FixedTime);
 			}
 			Time.deltaTime=dt;
-			Each("Update", true);
+			Each("Update");
 			Coroutines(false);
 			foreach (GameObject go in objects.ToArray()) {
 				Animator a=go.GetComponent<Animator>();
 				if (a!=null && a.enabled && Live(a)) a.Update(Time.deltaTime);
 			}
-			Each("LateUpdate", true);
+			Each("LateUpdate");
 			Coroutines(true);
 			foreach (KeyValuePair<float, Object> d in destroys.ToArray()) {
 				if (d.Key>Time.time) continue;
@@ -171,24 +169,17 @@ namespace UnityEngine {
 			if (c.destroyed) return;
 			c.destroyed=true;
 			if (c.awoken) Send(c, "OnDestroy");
-			c.gameObject.components.Remove(c);
+			// A transform goes only with its object, and stays its first component.
+			if (!(c is Transform)) c.gameObject.components.Remove(c);
 		}
 		static void DestroyNow(GameObject go) {
 			if (go.destroyed) return;
 			go.destroyed=true;
+			Camera.cameras.Remove(go.GetComponent<Camera>());
 			foreach (Transform t in go.transform.children.ToArray()) DestroyNow(t.gameObject);
-			foreach (Component c in go.components.ToArray()) {
-				if (c.destroyed) continue;
-				c.destroyed=true;
-				if (c.awoken) Send(c, "OnDestroy");
-			}
 			if (go.transform.parentT!=null) go.transform.parentT.children.Remove(go.transform);
+			foreach (Component c in go.components.ToArray()) DestroyNow(c);
 			objects.Remove(go);
-			Camera.cameras.Remove(go.GetComponentAny<Camera>());
-		}
-		static T GetComponentAny<T>(this GameObject go) where T : Component {
-			foreach (Component c in go.components) if (c is T) return (T)c;
-			return null;
 		}
 
 		static void Coroutines(bool endOfFrame) {
@@ -292,13 +283,14 @@ namespace UnityEngine {
 		}
 		static void Set(string key, string value) {
 			Values[key]=value;
-			File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
+			Save();
 		}
+		static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(values)); }
 		public static int GetInt(string key, int defaultValue) { string v; return Values.TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
 		public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { Set(key, value); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) File.WriteAllText(FilePath, JsonSerializer.Serialize(values)); }
+		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 	}
 
 	public static class Resources {

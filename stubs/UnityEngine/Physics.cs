@@ -132,22 +132,22 @@ namespace UnityEngine {
 				}
 			foreach (Rigidbody r in bodies) r.Step(dt);
 			HashSet<long> now=new HashSet<long>();
-			foreach (Rigidbody r in bodies)
-				foreach (Collider a in all) {
-					if (a.gameObject!=r.gameObject) continue;
-					foreach (Collider b in all) {
-						if (b.gameObject==a.gameObject || !Overlap(a.bounds, b.bounds)) continue;
-						long key=Math.Min(a.id, b.id)*100000000L+Math.Max(a.id, b.id);
-						if (!now.Add(key)) continue;
-						bool trigger=a.isTrigger || b.isTrigger;
-						if (!touching.Contains(key)) {
-							if (trigger) { Engine.SendToObject(a.gameObject, "OnTriggerEnter", b); Engine.SendToObject(b.gameObject, "OnTriggerEnter", a); }
-							else { Engine.SendToObject(a.gameObject, "OnCollisionEnter", new Collision { collider=b }); Engine.SendToObject(b.gameObject, "OnCollisionEnter", new Collision { collider=a }); }
-						} else if (trigger) {
-							Engine.SendToObject(a.gameObject, "OnTriggerStay", b); Engine.SendToObject(b.gameObject, "OnTriggerStay", a);
-						}
+			foreach (Rigidbody r in bodies) {
+				Collider a=r.collider;
+				if (a==null || !a.Live) continue;
+				foreach (Collider b in all) {
+					if (b.gameObject==a.gameObject || !Overlap(a.bounds, b.bounds)) continue;
+					long key=Math.Min(a.id, b.id)*100000000L+Math.Max(a.id, b.id);
+					if (!now.Add(key)) continue;
+					bool trigger=a.isTrigger || b.isTrigger;
+					if (!touching.Contains(key)) {
+						if (trigger) { Engine.SendToObject(a.gameObject, "OnTriggerEnter", b); Engine.SendToObject(b.gameObject, "OnTriggerEnter", a); }
+						else { Engine.SendToObject(a.gameObject, "OnCollisionEnter", new Collision { collider=b }); Engine.SendToObject(b.gameObject, "OnCollisionEnter", new Collision { collider=a }); }
+					} else if (trigger) {
+						Engine.SendToObject(a.gameObject, "OnTriggerStay", b); Engine.SendToObject(b.gameObject, "OnTriggerStay", a);
 					}
 				}
+			}
 			touching=now;
 		}
 		internal static void Reset() { touching.Clear(); }
