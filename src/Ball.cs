@@ -61,7 +61,7 @@ public class Ball : MonoBehaviour {
 								break;
 							}
 							origin = hit.point;
-							dir = Vector3.Reflect(dir, hit.point) + Vector3.down*2f;
+							dir = Vector3.Reflect(dir, hit.normal) + Vector3.down*2f;
 						}
 					}
 				}

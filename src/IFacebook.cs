@@ -50,7 +50,8 @@ public class IFacebook : MonoBehaviour {
 		
 	}   
 	private void PostHandler(string mes, object data) {
-		SceneBase.me.FacebokDialogCompleted(DialogTypes.SHARE);
+		if (mes!=null) SceneBase.me.FacebookDialogFailed(mes);
+		else SceneBase.me.FacebokDialogCompleted(DialogTypes.SHARE);
 	}
 	
 	public void LogOutFacebook() {
@@ -126,9 +127,9 @@ public class IFacebook : MonoBehaviour {
 	}
 	
 	private void DataCompletionHandler(string error, object result) {
+		string key=null; List<object> lines = null;
 		try {
 			profileRequested=false;
-			string key=null; List<object> lines = null;
 			if (error==null) {
 				Dictionary<String, object> dict = (Dictionary<String, object>)result;
 				if (dict.ContainsKey("data")) {
@@ -137,12 +138,13 @@ public class IFacebook : MonoBehaviour {
 					key=one["name"].ToString();
 					lines=(List<object>)one["fql_result_set"];
 					if (key=="profile") { fbInfo=(Dictionary<string, object>)lines[0]; }
-					SceneBase.me.FacebookQueryResult(error, key, lines);
-				} 
+				} else error="no data";
 				
 			}
-		} catch {
+		} catch (Exception e) {
+			error=e.Message;
 		}
+		SceneBase.me.FacebookQueryResult(error, key, lines);
 	}
 	
 }

@@ -236,15 +236,15 @@ public class SceneBase : MonoBehaviour{
 			string[] words=lines[a].Split(" "[0]);
 			string line=string.Empty;
 			foreach(string w in words){
-				string add=line+" "+w;
-				if(add.Length>lineLength){
+				string add=(line.Length>0)?line+" "+w:w;
+				if(add.Length>lineLength && line.Length>0){
 					output+=line+"\n";
 					line=w;
 				}else line=add;				
 			}
 			output+=line+((a<lines.Length-1)?"\n":string.Empty);			
 		}
-		return output.Substring(1,output.Length-1);
+		return output;
 	}
 	public virtual void FacebookLoginOk(){}
 	public virtual void FacebookLoginFailed(string error) {}
@@ -264,12 +264,12 @@ public class SceneBase : MonoBehaviour{
 	}		
 	private void AsyncCallback(IAsyncResult ar){
 		HttpWebRequest req=(HttpWebRequest)ar.AsyncState;		
-		HttpWebResponse resp=(HttpWebResponse)req.EndGetResponse(ar);
-		Stream s=resp.GetResponseStream();
-		StreamReader sr=new StreamReader(s);
-		string res=sr.ReadToEnd();		
-		s.Close();resp.Close();s=null;resp=null;req=null;
 		try{
+			HttpWebResponse resp=(HttpWebResponse)req.EndGetResponse(ar);
+			Stream s=resp.GetResponseStream();
+			StreamReader sr=new StreamReader(s);
+			string res=sr.ReadToEnd();		
+			s.Close();resp.Close();s=null;resp=null;req=null;
 			XmlDocument doc=new XmlDocument();
 			doc.XmlResolver=null;
 			doc.LoadXml(Zipper.UnzipString(res));

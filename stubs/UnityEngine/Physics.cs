@@ -65,7 +65,7 @@ namespace UnityEngine {
 	}
 
 	public struct RaycastHit {
-		public Vector3 point;
+		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider==null ? null : collider.transform; } }
@@ -94,13 +94,16 @@ namespace UnityEngine {
 				foreach (Component c in go.components) {
 					Collider col=c as Collider;
 					if (col==null || !col.Live || (layerMask & (1<<go.layer))==0) continue;
-					float t=Enter(col, origin, dir);
-					if (t>=0 && t<=best) { best=t; hit.collider=col; hit.distance=t; hit.point=origin+dir*t; }
+					Vector3 normal;
+					float t=Enter(col, origin, dir, out normal);
+					if (t>=0 && t<=best) { best=t; hit.collider=col; hit.distance=t; hit.point=origin+dir*t; hit.normal=normal; }
 				}
 			return hit.collider!=null;
 		}
-		static float Enter(Collider col, Vector3 origin, Vector3 dir) {
+		// The distance to the box's face where the ray enters, and that face's outward normal.
+		static float Enter(Collider col, Vector3 origin, Vector3 dir, out Vector3 normal) {
 			Vector3 h=col.HalfSize;
+			normal=Vector3.zero;
 			if (h.x==0 || h.y==0 || h.z==0) return -1;
 			Quaternion inv=Quaternion.Inverse(col.transform.rotation);
 			Vector3 o=inv*(origin-col.Center), d=inv*dir;
@@ -112,7 +115,12 @@ namespace UnityEngine {
 					continue;
 				}
 				float t1=(-hs[i]-os[i])/ds[i], t2=(hs[i]-os[i])/ds[i];
-				near=Math.Max(near, Math.Min(t1, t2));
+				if (Math.Min(t1, t2)>near) {
+					near=Math.Min(t1, t2);
+					float[] n={ 0, 0, 0 };
+					n[i]=ds[i]>0 ? -1 : 1;
+					normal=col.transform.rotation*new Vector3(n[0], n[1], n[2]);
+				}
 				far=Math.Min(far, Math.Max(t1, t2));
 			}
 			return near>far || near<0 ? -1 : near;
