@@ -62,7 +62,6 @@ public class AdIcon : MonoBehaviour
     
         if (span.TotalMinutes >= 30)
         {            
-            PlayerPrefs.SetString("IconAd_" + appName, currentTime.Ticks.ToString());
             PlayerPrefs.DeleteKey("IconAdText_" + appName);            
             PlayerPrefs.DeleteKey("IconAdUrl_" + appName);
             if (System.IO.File.Exists(fileName))
@@ -121,6 +120,7 @@ public class AdIcon : MonoBehaviour
                             tex = null;
                             transform.FindChild("Ad").gameObject.SetActive(true);
                             System.IO.File.WriteAllBytes(fileName, bytes);
+                            PlayerPrefs.SetString("IconAd_" + appName, currentTime.Ticks.ToString());
                         }
                         catch
                         {

@@ -254,23 +254,23 @@ public class AdsManager
                     att = pref.DocumentElement.Attributes["Delay"];
                     if (att != null)
                     {
-                        skipDelay = float.Parse(att.Value);
+                        skipDelay = float.Parse(att.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
 
                     att = pref.DocumentElement.Attributes["InterstitialDelay"];
                     if (att != null)
                     {
-                        interstitialDelay = float.Parse(att.Value);
+                        interstitialDelay = float.Parse(att.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     att = pref.DocumentElement.Attributes["InterstitialSpan"];
                     if (att != null)
                     {
-                        interstitialSpan = float.Parse(att.Value);
+                        interstitialSpan = float.Parse(att.Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     for (int a = 0; a < pref.DocumentElement.ChildNodes.Count; a++)
                     {
                         XmlNode node = pref.DocumentElement.ChildNodes[a];
-                        if (node.Name.StartsWith("_"))
+                        if (node.Name.StartsWith("_") || node.NodeType != XmlNodeType.Element)
                         {
                             continue;
                         }

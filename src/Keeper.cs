@@ -48,7 +48,7 @@ public class Keeper : MonoBehaviour {
 			                                cPos.y, cPos.z);
 		} else {
 			cPos=competitor.position;
-			if (cPos.y>0f) competitor.position=new Vector3(cPos.x, Mathf.Max(0.02f, cPos.y-0.12f*Time.deltaTime*100f), cPos.z);
+			if (cPos.y>0f) competitor.position=new Vector3(cPos.x, Mathf.Max(0f, cPos.y-0.12f*Time.deltaTime*100f), cPos.z);
 			else competitor.position=new Vector3(cPos.x, 0f, cPos.z);
 		}
 		if (hashco==hashIds.direct) {
