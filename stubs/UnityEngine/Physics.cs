@@ -108,6 +108,7 @@ namespace UnityEngine {
 			Quaternion inv=Quaternion.Inverse(col.transform.rotation);
 			Vector3 o=inv*(origin-col.Center), d=inv*dir;
 			float near=float.NegativeInfinity, far=float.PositiveInfinity;
+			int axis=0;
 			float[] os={ o.x, o.y, o.z }, ds={ d.x, d.y, d.z }, hs={ h.x, h.y, h.z };
 			for (int i=0; i<3; i++) {
 				if (Math.Abs(ds[i])<1e-9f) {
@@ -115,15 +116,14 @@ namespace UnityEngine {
 					continue;
 				}
 				float t1=(-hs[i]-os[i])/ds[i], t2=(hs[i]-os[i])/ds[i];
-				if (Math.Min(t1, t2)>near) {
-					near=Math.Min(t1, t2);
-					float[] n={ 0, 0, 0 };
-					n[i]=ds[i]>0 ? -1 : 1;
-					normal=col.transform.rotation*new Vector3(n[0], n[1], n[2]);
-				}
+				if (Math.Min(t1, t2)>near) { near=Math.Min(t1, t2); axis=i; }
 				far=Math.Min(far, Math.Max(t1, t2));
 			}
-			return near>far || near<0 ? -1 : near;
+			if (near>far || near<0) return -1;
+			float[] n={ 0, 0, 0 };
+			n[axis]=ds[axis]>0 ? -1 : 1;
+			normal=col.transform.rotation*new Vector3(n[0], n[1], n[2]);
+			return near;
 		}
 
 		static bool Overlap(Bounds a, Bounds b) {
