@@ -661,7 +661,7 @@ public class AdsManager
                                 switch (action)
                                 {
                                     case AdAction.REUQEST:
-                                        AdMob.createBanner(pubIds[0], pubIds[0], Screen.width > Screen.height ? AdMobBanner.SmaсrtBanner : AdMobBanner.SmaсrtBanner, position == BannerPosition.BOTTOM ? AdMobLocation.BottomCenter : AdMobLocation.TopCenter);
+                                        AdMob.createBanner(pubIds[0], pubIds[0], Screen.width > Screen.height ? AdMobBanner.SmartBanner : AdMobBanner.SmartBanner, position == BannerPosition.BOTTOM ? AdMobLocation.BottomCenter : AdMobLocation.TopCenter);
                                         break;
 
                                     case AdAction.ISADAVAILABLE:

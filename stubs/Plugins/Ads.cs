@@ -3,7 +3,7 @@
 using System;
 using UnityEngine;
 
-public enum AdMobBanner { SmaсrtBanner }
+public enum AdMobBanner { SmartBanner }
 public enum AdMobLocation { TopCenter, BottomCenter }
 
 public static class AdMob {
