@@ -1188,13 +1188,13 @@ public class Game : SceneBase {
 			}
 		}
 		if(SceneBase.gameMode == SceneBase.GameModes.TIME_ATTACK || SceneBase.gameMode == SceneBase.GameModes.TARGET) {
-			TimeSpan timeElapsed = TimeSpan.Zero;
+			TimeSpan timeLeft = TimeSpan.Zero;
 			if(SceneBase.gameMode == SceneBase.GameModes.TIME_ATTACK || SceneBase.gameMode == SceneBase.GameModes.TARGET) {
 				var m = (int)(runTime - (Time.time - gameStarted));
-				timeElapsed = new TimeSpan(0, m / 60, m % 60);
+				timeLeft = new TimeSpan(0, m / 60, m % 60);
 			}
-			int min = Mathf.Max(0, timeElapsed.Minutes);
-			int sec = Mathf.Max(0, timeElapsed.Seconds);
+			int min = Mathf.Max(0, timeLeft.Minutes);
+			int sec = Mathf.Max(0, timeLeft.Seconds);
 			var x = 0.9375f - (min % 10)/ 16f;
 			var y = 0.9375f - (sec % 10)/ 16f;
 			var z = 0.9375f - (sec / 10)/ 16f;
@@ -1211,14 +1211,14 @@ public class Game : SceneBase {
 				times[3].mainTextureOffset = new Vector2(0, 0.3125f);
 			}
 
-			if(timeElapsed.TotalSeconds < 15 && Time.time % 1.0f > 0.5f) {
+			if(timeLeft.TotalSeconds < 15 && Time.time % 1.0f > 0.5f) {
 				times[4].mainTextureOffset = new Vector2(0, 0);
 			} else {
 				times[4].mainTextureOffset = new Vector2(0, 0.25f);
 			}
 			
 			// out of time
-			if(timeElapsed.TotalSeconds <= 0 && goalState < 2) {
+			if(timeLeft.TotalSeconds <= 0 && goalState < 2) {
 				goalState = 5;
 			}
 		}
@@ -1258,11 +1258,11 @@ public class Game : SceneBase {
 		}
 		comp.transform.parent = competitors;
 		
-		int zz = UnityEngine.Random.Range(0, 3);			
+		int textureIndex = UnityEngine.Random.Range(0, 3);			
 		
-		comp.transform.FindChild("polySurface9").renderer.material.mainTexture = compTextures[zz];
-		comp.transform.FindChild("polySurface4").renderer.material.mainTexture = compTextures[zz];
-		comp.transform.FindChild("polySurface8").renderer.material.mainTexture = compTextures[zz];
+		comp.transform.FindChild("polySurface9").renderer.material.mainTexture = compTextures[textureIndex];
+		comp.transform.FindChild("polySurface4").renderer.material.mainTexture = compTextures[textureIndex];
+		comp.transform.FindChild("polySurface8").renderer.material.mainTexture = compTextures[textureIndex];
 		
 		int clothed = UnityEngine.Random.Range(0, 3);	
 		
@@ -1297,14 +1297,14 @@ public class Game : SceneBase {
 					Vector2 position = Input.touches[ctr].position;
 					
 					var dif = position- touchStart;
-					var dgeft = Mathf.Abs(dif.y/(dif.x == 0? 1 : dif.x));
+					var slope = Mathf.Abs(dif.y/(dif.x == 0? 1 : dif.x));
 					
-					if(dgeft > 1.25) { // y/x
+					if(slope > 1.25) { // y/x
 						if(Mathf.Abs(dif.y) > sizeToDetect) response = 
 							dif.y > 0 ? "jump" : "slip";						
 					}
 					else
-					if(dgeft < 0.8) {
+					if(slope < 0.8) {
 						if(Mathf.Abs(dif.x) > sizeToDetect) response = 
 							dif.x > 0 ? "right" : "left";
 					}					
@@ -1397,14 +1397,14 @@ public class Game : SceneBase {
 			inAction = true;
 			paused = true;
 
-			TimeSpan timeElapsed = TimeSpan.Zero;
+			TimeSpan timeLeft = TimeSpan.Zero;
 			if(SceneBase.gameMode == SceneBase.GameModes.TIME_ATTACK) {
 				var m = (int)(runTime - (Time.time - gameStarted));
-				timeElapsed = new TimeSpan(0, m / 60, m % 60);
+				timeLeft = new TimeSpan(0, m / 60, m % 60);
 			}
 
 			if((distance > shootDistance && SceneBase.gameMode == SceneBase.GameModes.ARCADE && lives== 0) ||
-				(SceneBase.gameMode == SceneBase.GameModes.TIME_ATTACK && timeElapsed.TotalSeconds < 20)) {
+				(SceneBase.gameMode == SceneBase.GameModes.TIME_ATTACK && timeLeft.TotalSeconds < 20)) {
 				playerAnimator.SetBool("freekick", true);
 				playerAnimator.SetBool("over", true);
 				doFreekick = true;
