@@ -189,7 +189,7 @@ public class Game : SceneBase {
 		playerHip = player.GetChild(0);
 		rootBone = playerAnimator.GetBoneTransform(HumanBodyBones.Hips);
 
-		shieldTr = ball.FindChild("Shield").transform;
+		shieldTr = ball.FindChild("Shield");
 		shieldRenderer = shieldTr.renderer;
 		camTrans = mainCam.transform;
 
@@ -204,7 +204,7 @@ public class Game : SceneBase {
 		targets = stadium.FindChild("Targets");
 		nextGull = Time.time + 5f;
 
-		int len = gui.FindChild("RightPane").FindChild("Distance").transform.childCount;
+		int len = gui.FindChild("RightPane").FindChild("Distance").childCount;
 		if(SceneBase.sounds == 1) {
 			gameMusic.Play();
 		}
@@ -218,13 +218,13 @@ public class Game : SceneBase {
 			numbers[cnt] = gui.FindChild("RightPane").FindChild("Distance").GetChild(cnt).renderer.material;
 		}
 
-		len = gui.FindChild("LeftPane").FindChild("Time").transform.childCount;
+		len = gui.FindChild("LeftPane").FindChild("Time").childCount;
 		times = new Material[len];
 		for(int cnt = 0;cnt<len;cnt++) {
 			times[cnt] = gui.FindChild("LeftPane").FindChild("Time").GetChild(cnt).renderer.material;
 		}
 
-		len = gui.FindChild("LeftPane").FindChild("Lives").transform.childCount;
+		len = gui.FindChild("LeftPane").FindChild("Lives").childCount;
 		livesM = new Material[len];
 		for(int cnt = 0;cnt<len;cnt++) {
 			livesM[cnt] = gui.FindChild("LeftPane").FindChild("Lives").GetChild(cnt).renderer.material;
@@ -411,7 +411,7 @@ public class Game : SceneBase {
 		int ranger = 11;
 		int rndTarget = oldTarget;
 		while(rndTarget == oldTarget) {
-			rndTarget = (int)Mathf.Min(ranger-1, (float)UnityEngine.Random.Range(0f, (float)ranger));
+			rndTarget = (int)Mathf.Min(ranger-1, UnityEngine.Random.Range(0f, ranger));
 		}
 
 		bool isOldLine = oldTarget >= 8;
@@ -647,8 +647,8 @@ public class Game : SceneBase {
 	}
 	protected override void Tick () {		
 
-		if(UnityEngine.Time.time-this.timeA > 3f) {
-			this.lastFPS = (int)(fps+1)/3;
+		if(Time.time-this.timeA > 3f) {
+			this.lastFPS = (fps+1)/3;
 			this.timeA = Time.time;
 			this.fps =0;
 		}
@@ -1014,7 +1014,7 @@ public class Game : SceneBase {
 					ball.parent = null;
 					ball.FindChild("Fireball").GetComponent<ParticleEmitter>().emit = hasFire;
 					
-					var r = (ball.gameObject.AddComponent<Rigidbody>());
+					var r = ball.gameObject.AddComponent<Rigidbody>();
 					r.collider.enabled = true;
 					r.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
 					r.interpolation = RigidbodyInterpolation.Interpolate;
@@ -1057,7 +1057,7 @@ public class Game : SceneBase {
 		}
 
 		if(this.b != null && shooting) {
-			if((float)(System.DateTime.Now - this.timeBallClicked).TotalSeconds > 1.5f) {
+			if((System.DateTime.Now - this.timeBallClicked).TotalSeconds > 1.5f) {
 				a = 0;
 				this.b.forceSpining = 0;
 				ballClicked = false; 
@@ -1620,7 +1620,7 @@ public class Game : SceneBase {
 			distOb.gameObject.AddComponent<PopupButton>().popupDelay = 0.1f;
 		}
 		
-		return (tr.transform);			
+		return tr.transform;			
 	}
 	
 	void PlaySound(SoundPlays sound){
@@ -1658,9 +1658,7 @@ public class Game : SceneBase {
 	}
 	
 	protected override void ArrangeScreen () {
-		var gui = this.gui;
-
-		var ratio = (float)Screen.width / (float)Screen.height;
+		var ratio = (float)Screen.width / Screen.height;
 		var rightPane = gui.FindChild("RightPane");
 		rightPane.localScale = Vector3.one * ( 0.5f + ratio)/2f;
 		rightPane.localPosition = new Vector3(this.scrSize.x/2 * 0.95f, 0.275f, 1f);
