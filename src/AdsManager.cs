@@ -167,7 +167,7 @@ public class AdsManager
                                 lastRequest[a] = Mathf.Max(lastRequest[a], reqTime);
                                 adReqSlots[network+ "_" + ((AdTypes)a)] = null;
 
-                                BannerPosition position = (BannerPosition)((int)hash["position"]);
+                                BannerPosition position = (BannerPosition)hash["position"];
                                 AdNetworkAction((AdTypes)a, network, AdAction.REUQEST, position);
                                 
                             }
