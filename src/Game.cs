@@ -669,13 +669,13 @@ public class Game : SceneBase {
 		float ballCos = Mathf.Cos(ballSin2);
 		float ballSin3 = Mathf.Sin(-remD);
 	
-		Vector3 ttb = rootBone.localPosition;
+		Vector3 rootPos = rootBone.localPosition;
 
 		shadow.position = new Vector3(ball.position.x, 0.01f, ball.position.z);
 		grassMat.mainTextureOffset = new Vector2(0, -(distance / 4) % 1.0f);
 
 		float rx = (pPos * step - player.position.x);
-		player.position = new Vector3(player.position.x + (pPos * step - player.position.x) * 0.01f * Time.deltaTime * 200f, 0f, -ttb.z);
+		player.position = new Vector3(player.position.x + (pPos * step - player.position.x) * 0.01f * Time.deltaTime * 200f, 0f, -rootPos.z);
 		if(doFreekick) {
 			player.rotation = Quaternion.Slerp(player.rotation, Quaternion.LookRotation(competitors.position - player.position), 0.1f * Time.deltaTime * 200f);
 		} else
@@ -708,7 +708,7 @@ public class Game : SceneBase {
 				}
 
 				ball.position = Vector3.Lerp(ball.position, player.position + player.TransformDirection(Vector3.forward) * (0.5f + 0.3f * Mathf.Abs(ballCos)) 
-				             + Vector3.up * 0.11f + ttb.z * Vector3.forward + Vector3.right * 0.15f + dz, 0.15f);
+				             + Vector3.up * 0.11f + rootPos.z * Vector3.forward + Vector3.right * 0.15f + dz, 0.15f);
 
 				ball.Rotate((Mathf.Max(0, ballSin3*3) + 6) * Time.deltaTime * 200f, 0, 0);
 
@@ -976,10 +976,10 @@ public class Game : SceneBase {
 		}
 		if(this.ballClicked) {
 			var clickDistanceV = Input.mousePosition - this.clickStartOn;
-			var abC = clickDistanceV.normalized;
+			var flickDirection = clickDistanceV.normalized;
 			var scr = new Vector3(Screen.width, Screen.height, 0);
 			var flickDistance = clickDistanceV.magnitude;
-			var flickAngle = Mathf.Atan2(abC.y, abC.x);
+			var flickAngle = Mathf.Atan2(flickDirection.y, flickDirection.x);
 
 			var hasFlicked = false;
 
@@ -999,7 +999,7 @@ public class Game : SceneBase {
 
 					var shootSpeed = Mathf.Clamp(maxFlickSpeed * Time.deltaTime * 250f + 10.5f , 12f, 14f);
 					var scaleY = Mathf.Clamp(0.55f + touchPos/2, 0.4f, 0.7f);
-					var vector = new Vector3(Mathf.Clamp( abC.x * 0.65f, -0.5f, 0.5f), scaleY, 1f) * shootSpeed;
+					var vector = new Vector3(Mathf.Clamp( flickDirection.x * 0.65f, -0.5f, 0.5f), scaleY, 1f) * shootSpeed;
 										
 					vector= Quaternion.Euler(0, player.rotation.eulerAngles.y, 0f) * vector;
 
@@ -1023,7 +1023,7 @@ public class Game : SceneBase {
 					
 					ball.position = new Vector3(ball.position.x, 0.2f, ball.position.z+0.5f);
 					r.AddForce(vector, ForceMode.Impulse);
-					r.AddTorque(shootSpeed * 1000f, abC.x * 100f, abC.x * 30f, ForceMode.Impulse);
+					r.AddTorque(shootSpeed * 1000f, flickDirection.x * 100f, flickDirection.x * 30f, ForceMode.Impulse);
 
 					this.b = ball.gameObject.AddComponent<Ball>();
 					this.b.tGoal = stadium.FindChild("Goal");
@@ -1317,9 +1317,9 @@ public class Game : SceneBase {
 				else if(touchReleased && Input.touches[ctr].phase == TouchPhase.Ended) {
 					var position = Input.touches[ctr].position;
 					
-					var abC = position - touchStart;
+					var dif = position - touchStart;
 					
-					if(abC.magnitude < sizeToDetect)response = "turn";
+					if(dif.magnitude < sizeToDetect)response = "turn";
 						
 				}
 				ctr++;
